@@ -113,6 +113,22 @@ namespace Intel.RemoteWake.WakeClientLib.Tests
         }
 
         [Fact]
+        public void UnreadableSessionResetsAllSessionProperties()
+        {
+            Wake wake = newSession(sessionXml(uriServer, "AVAILABLE", "LAN=\"UP\" WLAN=\"DOWN\" OTHER=\"NONE\""));
+            RemoteWakeAgentAPI.Params["SessionInfoXML"] = sessionXml(uriServer, "AVAILABLE", "LAN=\"UP\" WLAN=\"DOWN\"");
+
+            RemoteWakeAgentAPI.RaiseEvent(RemoteWakeEvents.REMOTE_WAKE_NEW_SESSION, 0);
+
+            Assert.Equal(Guid.Empty, wake.SessionId);
+            Assert.Equal("", wake.WakeURI);
+            Assert.Equal("", wake.WakeState);
+            Assert.Equal("", wake.LanStatus);
+            Assert.Equal("", wake.WlanStatus);
+            Assert.Equal("", wake.SubStatus);
+        }
+
+        [Fact]
         public void SessionNotAvailableLeavesSessionIdAndWakeURIEmpty()
         {
             Wake wake = newSession(sessionXml(uriServer, "UNAVAILABLE", "LAN=\"DOWN\" WLAN=\"DOWN\" OTHER=\"NONE\""));

@@ -395,10 +395,10 @@ namespace Intel.RemoteWake.WakeClientLib
                 log.Debug("Unable to extract valid session values from wake service");
                 SessionId = Guid.Empty;
                 WakeURI = "";
-                state = "";
-                lanStatus = "";
-                wlanStatus = "";
-                subStatus = "";
+                WakeState = "";
+                LanStatus = "";
+                WlanStatus = "";
+                SubStatus = "";
                 return (int) ThreadInterlock.Results.ERROR;
             }
 
