@@ -321,7 +321,7 @@ namespace Intel.RemoteWake.WakeClientLib
             log.Debug("Instantiating remote wake API");
             try
             {
-                agent = (IRemoteWakeAgentAPI)(object)new RemoteWakeAgentAPI();
+                agent = new RemoteWakeAgentAPI();
                 statusCallback = new SetStatusDelegate(StatusCallback);
                 log.Debug("API instantiated");
             }
