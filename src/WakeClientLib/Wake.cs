@@ -90,25 +90,25 @@ namespace Intel.RemoteWake.WakeClientLib
         {
             add
             {
-                WakeStatusChangedDelegate onWakeStatusChanged2, onWakeStatusChanged1;
-                onWakeStatusChanged1 = onWakeSessionChanged;
+                WakeStatusChangedDelegate expected, current;
+                current = onWakeSessionChanged;
                 do
                 {
-                    onWakeStatusChanged2 = onWakeStatusChanged1;
-                    WakeStatusChangedDelegate onWakeStatusChanged3 = (WakeStatusChangedDelegate)Delegate.Combine(onWakeStatusChanged2, value);
-                    onWakeStatusChanged1 = Interlocked.CompareExchange(ref onWakeSessionChanged, onWakeStatusChanged3, onWakeStatusChanged2);
-                } while (onWakeStatusChanged1 != onWakeStatusChanged2);
+                    expected = current;
+                    WakeStatusChangedDelegate updated = (WakeStatusChangedDelegate)Delegate.Combine(expected, value);
+                    current = Interlocked.CompareExchange(ref onWakeSessionChanged, updated, expected);
+                } while (current != expected);
             }
             remove
             {
-                WakeStatusChangedDelegate onWakeStatusChanged2, onWakeStatusChanged1;
-                onWakeStatusChanged1 = onWakeSessionChanged;
+                WakeStatusChangedDelegate expected, current;
+                current = onWakeSessionChanged;
                 do
                 {
-                    onWakeStatusChanged2 = onWakeStatusChanged1;
-                    WakeStatusChangedDelegate onWakeStatusChanged3 = (WakeStatusChangedDelegate)Delegate.Remove(onWakeStatusChanged2, value);
-                    onWakeStatusChanged1 = Interlocked.CompareExchange(ref onWakeSessionChanged, onWakeStatusChanged3, onWakeStatusChanged2);
-                } while (onWakeStatusChanged1 != onWakeStatusChanged2);
+                    expected = current;
+                    WakeStatusChangedDelegate updated = (WakeStatusChangedDelegate)Delegate.Remove(expected, value);
+                    current = Interlocked.CompareExchange(ref onWakeSessionChanged, updated, expected);
+                } while (current != expected);
             }
         }
 
@@ -118,25 +118,25 @@ namespace Intel.RemoteWake.WakeClientLib
         {
             add
             {
-                WakeContextChangedDelegate onWakeContextChanged2, onWakeContextChanged1;
-                onWakeContextChanged1 = onWakeContextChanged;
+                WakeContextChangedDelegate expected, current;
+                current = onWakeContextChanged;
                 do
                 {
-                    onWakeContextChanged2 = onWakeContextChanged1;
-                    WakeContextChangedDelegate onWakeStatusChanged3 = (WakeContextChangedDelegate)Delegate.Combine(onWakeContextChanged2, value);
-                    onWakeContextChanged1 = Interlocked.CompareExchange(ref onWakeContextChanged, onWakeStatusChanged3, onWakeContextChanged2);
-                } while (onWakeContextChanged1 != onWakeContextChanged2);
+                    expected = current;
+                    WakeContextChangedDelegate updated = (WakeContextChangedDelegate)Delegate.Combine(expected, value);
+                    current = Interlocked.CompareExchange(ref onWakeContextChanged, updated, expected);
+                } while (current != expected);
             }
             remove
             {
-                WakeContextChangedDelegate onWakeContextChanged2, onWakeContextChanged1;
-                onWakeContextChanged1 = onWakeContextChanged;
+                WakeContextChangedDelegate expected, current;
+                current = onWakeContextChanged;
                 do
                 {
-                    onWakeContextChanged2 = onWakeContextChanged1;
-                    WakeContextChangedDelegate onWakeContextChanged3 = (WakeContextChangedDelegate)Delegate.Remove(onWakeContextChanged2, value);
-                    onWakeContextChanged1 = Interlocked.CompareExchange(ref onWakeContextChanged, onWakeContextChanged3, onWakeContextChanged2);
-                } while (onWakeContextChanged1 != onWakeContextChanged2);
+                    expected = current;
+                    WakeContextChangedDelegate updated = (WakeContextChangedDelegate)Delegate.Remove(expected, value);
+                    current = Interlocked.CompareExchange(ref onWakeContextChanged, updated, expected);
+                } while (current != expected);
             }
         }
 
@@ -146,23 +146,23 @@ namespace Intel.RemoteWake.WakeClientLib
         {
             add
             {
-                WakeEventDelegate onWakeEvent2, onWakeEvent1 = onWakeEvent;
+                WakeEventDelegate expected, current = onWakeEvent;
                 do
                 {
-                    onWakeEvent2 = onWakeEvent1;
-                    WakeEventDelegate onWakeStatusChanged3 = (WakeEventDelegate)Delegate.Combine(onWakeEvent2, value);
-                    onWakeEvent1 = Interlocked.CompareExchange(ref onWakeEvent, onWakeStatusChanged3, onWakeEvent2);
-                } while (onWakeEvent1 != onWakeEvent2);
+                    expected = current;
+                    WakeEventDelegate updated = (WakeEventDelegate)Delegate.Combine(expected, value);
+                    current = Interlocked.CompareExchange(ref onWakeEvent, updated, expected);
+                } while (current != expected);
             }
             remove
             {
-                WakeEventDelegate onWakeEvent2, onWakeEvent1 = onWakeEvent;
+                WakeEventDelegate expected, current = onWakeEvent;
                 do
                 {
-                    onWakeEvent2 = onWakeEvent1;
-                    WakeEventDelegate onWakeStatusChanged3 = (WakeEventDelegate)Delegate.Remove(onWakeEvent2, value);
-                    onWakeEvent1 = Interlocked.CompareExchange(ref onWakeEvent, onWakeStatusChanged3, onWakeEvent2);
-                } while (onWakeEvent1 != onWakeEvent2);
+                    expected = current;
+                    WakeEventDelegate updated = (WakeEventDelegate)Delegate.Remove(expected, value);
+                    current = Interlocked.CompareExchange(ref onWakeEvent, updated, expected);
+                } while (current != expected);
             }
         }
 
